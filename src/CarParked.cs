@@ -5,7 +5,6 @@ public class CarParked : MonoBehaviour
 {
 	GamePlay play;
 	public Rigidbody rb;
-	bool isParked;
 	public GameObject[] parkingCollider;
 	public GameObject levelUpAnimation;
 	public GameObject arrow;
@@ -18,8 +17,8 @@ public class CarParked : MonoBehaviour
 	
 
 	void Update () 
-	{if(isParked)
-		{isParked=false;
+	{if(GamePlay.isParked)
+		{GamePlay.isParked=false;
 			// Each park adds 500 and saves it at once, so the next scene's Start reads the new
 			// total.
 			play.totalScore+=500;

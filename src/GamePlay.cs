@@ -338,7 +338,7 @@ public class GamePlay : MonoBehaviour
 			Players.GetComponent<Rigidbody>().constraints=RigidbodyConstraints.FreezeAll;
 			success.SetActive(true);
 			Time.timeScale = 0;
-			WaitForAnimation ();
+			StartCoroutine(WaitForAnimation ());
 			MarkLevelCompleted ();
 		}  
 		if (levelFailedTriq)
@@ -408,8 +408,7 @@ public class GamePlay : MonoBehaviour
 	}
 
 	public void Rate()
-	{
-	
+	{Application.OpenURL("https://play.google.com/store/apps/details?id=com.example.offroad.truck.transport");
 	}
 
 	public void Restart()
@@ -430,7 +429,7 @@ public class GamePlay : MonoBehaviour
 	IEnumerator WaitForAnimation ()
 	{
 		
-		yield return new WaitForSeconds(2);
+		yield return new WaitForSecondsRealtime(2);
 		
 		if (completed)
 		{
