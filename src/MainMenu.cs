@@ -40,10 +40,11 @@ public class MainMenu : MonoBehaviour {
 	// Update is called once per frame
 	void Update () 
 	{curLevel=PlayerPrefs.GetInt("Levels");
-		// GetKey is true every frame while the key is held. Setting exit makes "Later" on the rate
-		// panel lead to the exit confirmation.
-		if (Input.GetKey (KeyCode.Escape)) 
+		// GetKeyDown is true only on the frame the key goes down. Setting exit makes "Later" on the
+		// rate panel lead to the exit confirmation.
+		if (Input.GetKeyDown (KeyCode.Escape)) 
 		{exit =true;
+			mainPanel.SetActive (false);
 			ratePanel.SetActive(true);
 		} 
 	}

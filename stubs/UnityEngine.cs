@@ -226,7 +226,7 @@ namespace UnityEngine
 
 	public static class Input
 	{
-		public static bool GetKey(KeyCode key) => Engine.held.Contains(key);
+		public static bool GetKeyDown(KeyCode key) => Engine.held.Contains(key);
 	}
 
 	public static class PlayerPrefs
