@@ -6,15 +6,15 @@ using Xunit;
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 /// <summary>
-/// One short test a job of ../shared/JOBS.md, then the rules that the jobs rest on. Each test
+/// One short test for each thing the game does, then the rules that those rest on. Each test
 /// starts from a fresh main menu and goes on through the example host's own commands.
 /// </summary>
-public class JobTests
+public class GameTests
 {
 	const string storePage = "open https://play.google.com/store/apps/details?id=com.example.offroad.truck.transport\n";
 	readonly StringWriter printed = new StringWriter();
 
-	public JobTests()
+	public GameTests()
 	{
 		Console.SetOut(printed);
 		GameDataExample.IsBoostPurchased = false;
@@ -47,7 +47,7 @@ public class JobTests
 	static int[] OnAt(GameObject[] objects) => Enumerable.Range(0, objects.Length).Where(i => objects[i].activeSelf).ToArray();
 
 	[Fact]
-	public void M1_TheMenuOpensOnTheMainPanelWithAnEntryAd_ABoostOwnerSeesNoBtn1AndNoAds()
+	public void TheMenuOpensOnTheMainPanelWithAnEntryAd_ABoostOwnerSeesNoBtn1AndNoAds()
 	{
 		Assert.Equal((true, false, false, false, true),
 			(menu.mainPanel.activeSelf, menu.settings.activeSelf, menu.ratePanel.activeSelf, menu.exitPanel.activeSelf, menu.btn1.activeSelf));
@@ -61,7 +61,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void M2_PlayLoadsLevelSelectWithAClickAndAPlayAd()
+	public void PlayLoadsLevelSelectWithAClickAndAPlayAd()
 	{
 		Do("click Play");
 		Assert.Equal("MadLevel", Engine.loadedScene);
@@ -69,7 +69,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void M3_ExitOrEscapeShowsTheRatePanel_LaterAsksToExit_NoGoesBack_YesQuits()
+	public void ExitOrEscapeShowsTheRatePanel_LaterAsksToExit_NoGoesBack_YesQuits()
 	{
 		Do("click Exit");
 		Assert.True(menu.exit && menu.ratePanel.activeSelf && !menu.mainPanel.activeSelf);
@@ -85,7 +85,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void M4_RateUsShowsTheRatePanel_NowOpensTheStorePage_LaterOrCloseGoBack()
+	public void RateUsShowsTheRatePanel_NowOpensTheStorePage_LaterOrCloseGoBack()
 	{
 		Do("click RateUs");
 		Assert.True(menu.ratePanel.activeSelf && !menu.mainPanel.activeSelf);
@@ -99,14 +99,14 @@ public class JobTests
 	}
 
 	[Fact]
-	public void M5_MoreGamesOpensTheMoreAppsPageWithAnAd()
+	public void MoreGamesOpensTheMoreAppsPageWithAnAd()
 	{
 		Do("click MoreGames");
 		Assert.EndsWith("ad moregames\nopen " + allAds.MORE_APPS_URL + "\n", Printed);
 	}
 
 	[Fact]
-	public void M6_SettingsSwitchPanelsAndSaveTheSteeringChoice()
+	public void SettingsSwitchPanelsAndSaveTheSteeringChoice()
 	{
 		Do("click Settings");
 		Assert.True(menu.settings.activeSelf && !menu.mainPanel.activeSelf);
@@ -123,7 +123,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void M7_TriggerAudioMutesAndUnmutesWithItsSprite()
+	public void TriggerAudioMutesAndUnmutesWithItsSprite()
 	{
 		var image = menu.volumeBtn.GetComponent<Image>();
 		Do("click triggerAudio");
@@ -133,7 +133,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void L1_G1_ChoosingALevelStartsItByItsArgument()
+	public void ChoosingALevelStartsItByItsArgument()
 	{
 		PlayerPrefs.SetInt("Score", 1200);
 		Do("click Play", "select Level 3");
@@ -148,7 +148,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void G2_TheTimeLabelCountsDownFrom350SecondsAndFailsAtZero()
+	public void TheTimeLabelCountsDownFrom350SecondsAndFailsAtZero()
 	{
 		var play = Level("1");
 		Assert.Equal("05:50", play.time.text);
@@ -160,7 +160,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void G3_EachEnemyHitTakesAQuarter_YellowAtHalf_RedAtAQuarter_FailAtZero()
+	public void EachEnemyHitTakesAQuarter_YellowAtHalf_RedAtAQuarter_FailAtZero()
 	{
 		var play = Level("1");
 		var bar = play.progressBar;
@@ -175,7 +175,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void G4_G11_ACrashShowsTheFailScreenWithTheScore_FrozenAndSilent()
+	public void ACrashShowsTheFailScreenWithTheScore_FrozenAndSilent()
 	{
 		PlayerPrefs.SetInt("Score", 700);
 		var play = Level("1");
@@ -188,7 +188,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void G5_AnUnloadShowsTwoDrumsAndTheNextSpotUntilTheLastDelivery()
+	public void AnUnloadShowsTwoDrumsAndTheNextSpotUntilTheLastDelivery()
 	{
 		var play = Level("3");
 		var body = play.Players.GetComponent<Rigidbody>();
@@ -206,7 +206,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void G6_AParkShowsTheNextSpotAndHidesTheTrucksArrow()
+	public void AParkShowsTheNextSpotAndHidesTheTrucksArrow()
 	{
 		var play = Level("1");
 		Do("signal GamePlay.parked", "frames 2");
@@ -215,7 +215,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void G7_AParkAdds500AndSavesItAtOnce()
+	public void AParkAdds500AndSavesItAtOnce()
 	{
 		PlayerPrefs.SetInt("Score", 1000);
 		var play = Level("1");
@@ -224,7 +224,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void G8_TheParkedSignalTurnsCollisionsBackOn()
+	public void TheParkedSignalTurnsCollisionsBackOn()
 	{
 		var body = Level("1").Players.GetComponent<Rigidbody>();
 		body.detectCollisions = false;
@@ -233,7 +233,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void G9_TheFailedSignalEmptiesTheBarAndFailsOnTheNextFrame()
+	public void TheFailedSignalEmptiesTheBarAndFailsOnTheNextFrame()
 	{
 		var play = Level("1");
 		Do("signal GamePlay.failed", "frames 1");
@@ -244,7 +244,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void G10_ACompletedLevelShowsSuccess_IsMarkedCompleted_AndGoesOnTwoSecondsLater()
+	public void ACompletedLevelShowsSuccess_IsMarkedCompleted_AndGoesOnTwoSecondsLater()
 	{
 		PlayerPrefs.SetInt("Score", 900);
 		var play = Level("1");
@@ -262,7 +262,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void G12_EachResultScreenShowsOneAd_NoneForABoostOwner()
+	public void EachResultScreenShowsOneAd_NoneForABoostOwner()
 	{
 		Level("1");
 		Do("signal GamePlay.isReadToUnload", "frames 5", "click Retry", "frames 1", "crash", "frames 5");
@@ -275,7 +275,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void G13_PauseResumeRetryRestartNextHomeRateAndLevelSelectButtons()
+	public void PauseResumeRetryRestartNextHomeRateAndLevelSelectButtons()
 	{
 		var play = Level("2");
 		Do("click Pause");
@@ -288,7 +288,7 @@ public class JobTests
 		{
 			Do("click " + button, "frames 1");
 			Assert.NotSame(play, Host.script);
-			Assert.Equal("Level 2", JobTests.play.levelNumber.text);
+			Assert.Equal("Level 2", GameTests.play.levelNumber.text);
 		}
 		Do("click Next");
 		Assert.Equal("MadLevel", Engine.loadedScene);
@@ -299,7 +299,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void G14_TheArrowTurnsToTheCurrentSpotEveryFrame()
+	public void TheArrowTurnsToTheCurrentSpotEveryFrame()
 	{
 		var play = Level("3");
 		var arrow = play.Players.GetComponent<CarParked>().arrow.transform;
