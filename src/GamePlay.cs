@@ -230,8 +230,7 @@ public class GamePlay : MonoBehaviour
 			isReadToUnload=false;
 			oilDrums[drum-1].SetActive(true);
 			oilDrums[drum].SetActive(true);
-			GameObject test= GameObject.Find("Item[Button](Clone)");
-			Destroy(test);
+			Destroy(GameObject.Find("Item[Button](Clone)"));
 			parking[parkIndex].SetActive(false);
 			if(count>0)
 			{count --;
