@@ -11,7 +11,7 @@ using UnityEngine;
 public class GamePlay : MonoBehaviour 
 {
 	public GameObject Players;
-	VehicleCamera target;
+	VehicleCamera vehicleCamera;
 	public GameObject[] parking;
 	[HideInInspector]
 	public int parkIndex;
@@ -88,7 +88,7 @@ public class GamePlay : MonoBehaviour
 		for(int i=0; i<arrows.Length;i++)
 		{arrows[i].SetActive(false);
 		}
-		target= FindObjectOfType(typeof(VehicleCamera))as VehicleCamera;
+		vehicleCamera= FindObjectOfType(typeof(VehicleCamera))as VehicleCamera;
 		arrow = FindObjectOfType(typeof(ArrowScript)) as ArrowScript;
 		for(int j=0;j<parking.Length; j++)
 		{parking[j].SetActive(false);
